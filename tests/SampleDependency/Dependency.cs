@@ -1,3 +1,5 @@
+using System.Reflection;
+
 namespace SampleDependency
 {
     /// <summary>
@@ -8,6 +10,6 @@ namespace SampleDependency
         /// <summary>
         /// Returns this library's assembly, so that a caller can see where it was loaded.
         /// </summary>
-        public static System.Reflection.Assembly Self() => typeof(Dependency).Assembly;
+        public static Assembly Self() => typeof(Dependency).Assembly;
     }
 }
